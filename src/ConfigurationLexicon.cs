@@ -99,7 +99,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput
                 return base.GetFunction(container);
             }
 
-            return value.ToString();
+            return value[CurrentValue].ToString();
         }
 
         /// <summary>

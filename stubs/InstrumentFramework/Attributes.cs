@@ -53,12 +53,9 @@ namespace NationalInstruments.PlatformFramework
         public EnumValueInformation(InstrumentFramework.IKeyedEnumValueInformation information)
         {
             Label = information.LocalizedFunctionLabel;
-            Icon = information.Icon;
         }
 
         public string Label { get; }
-
-        public ImageSource Icon { get; }
 
         public bool Enabled { get; set; } = true;
     }
@@ -342,8 +339,6 @@ namespace NationalInstruments.InstrumentFramework
     public interface IEnumValueInformation
     {
         string Label { get; }
-
-        ImageSource Icon { get; }
 
         bool Enabled { get; set; }
     }

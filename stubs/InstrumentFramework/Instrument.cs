@@ -8,19 +8,18 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
-using System.Windows.Media;
 
 namespace NationalInstruments.InstrumentFramework
 {
+    /// <summary>
+    /// What the host reads of an instrument type. The host reads the factory's icons from the
+    /// class itself, so the interface holds no WPF type.
+    /// </summary>
     public interface IInstrumentFactory
     {
         string Name { get; }
         string Description { get; }
         string SignalType { get; }
-        ImageSource IconDropdown { get; }
-        ImageSource IconSmall { get; }
-        ImageSource IconMedium { get; }
-        ImageSource IconLarge { get; }
         bool HasInputChannels { get; }
         bool HasOutputChannels { get; }
         double Weight { get; }
