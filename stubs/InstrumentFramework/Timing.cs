@@ -66,8 +66,6 @@ namespace NationalInstruments.InstrumentFramework.Timing
         public TimingConfiguration(IInstrumentNotificationCollection notificationCollection, IDeviceCapabilities capabilities, Direction direction, IEnumerable<TimingMode> timingModes)
         {
             this.capabilities = capabilities;
-            Direction = direction;
-            TimingModes = timingModes.ToList();
             SampleTimingType = AttributeFactory.CreateEnumCoercibleAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.LocalUpdateBehavior, new HelpSource(this, "SampleTimingType"),
                 Enum.GetValues(typeof(TimingType)).Cast<TimingType>().ToDictionary(type => type, type => type.ToString()), capabilities.DefaultSampleTimingType);
             SampleRate = AttributeFactory.CreateDoubleCoercibleAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.LocalUpdateBehavior, new HelpSource(this, "SampleRate"),
@@ -75,10 +73,6 @@ namespace NationalInstruments.InstrumentFramework.Timing
             SampleCount = AttributeFactory.CreateIntegerAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.LocalUpdateBehavior, new HelpSource(this, "SampleCount"),
                 UnitsFactory.CreateIntegerUnits(Units.NoUnits), 1, int.MaxValue, 1000);
         }
-
-        public Direction Direction { get; }
-
-        public IList<TimingMode> TimingModes { get; }
 
         public IEnumAttribute<TimingType> SampleTimingType { get; }
 
