@@ -109,10 +109,8 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput
         /// <returns>The test type.</returns>
         public TestDataType GetTestDataType(JToken channelJsonToken)
         {
-            // Indexing chains through Output Configuration and TestDataType, so a missing outer
-            // object fails on the next indexer rather than returning null; only a missing
-            // CurrentValue reaches the null check.
-            var value = channelJsonToken[OutputConfiguration][TestDataType][CurrentValue];
+            // A missing Output Configuration, TestDataType or CurrentValue reaches the null check.
+            var value = channelJsonToken[OutputConfiguration]?[TestDataType]?[CurrentValue];
             if (null == value)
             {
                 // Files without a test data type fall back to a constant signal.
@@ -130,7 +128,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput
         /// <returns>The amplitude value.</returns>
         public double GetAmplitudeValue(JToken channelJsonToken)
         {
-            var value = channelJsonToken[OutputConfiguration][Amplitude];
+            var value = channelJsonToken[OutputConfiguration]?[Amplitude];
             if (null == value)
             {
                 // A missing amplitude reads as 0.0 rather than failing, which cannot be told apart
@@ -148,7 +146,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput
         /// <returns>The constant value.</returns>
         public double GetConstantValue(JToken channelJsonToken)
         {
-            var value = channelJsonToken[OutputConfiguration][ConstantValue];
+            var value = channelJsonToken[OutputConfiguration]?[ConstantValue];
             if (null == value)
             {
                 // A missing constant value also reads as 0.0, not the 5.0 V default set on new

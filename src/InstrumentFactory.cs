@@ -45,7 +45,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput
         public string Description => Strings.AnalogOutputDescription;
 
         /// <inheritdoc />
-        public string SignalType => Strings.AnalogOutputDescription;
+        public string SignalType => Strings.AnalogOutput;
 
         /// <inheritdoc />
         public ImageSource IconDropdown => RenderData.NineGridToImage((RenderData)NineGridImages.analogoutput_dropdown_16x16, new Size(16, 16));

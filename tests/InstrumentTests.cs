@@ -154,6 +154,12 @@ namespace AnalogOutput.Tests
             Assert.Equal(TestDataType.Constant, lexicon.GetTestDataType(bare));
             Assert.Equal(0, lexicon.GetAmplitudeValue(bare));
             Assert.Equal(0, lexicon.GetConstantValue(bare));
+
+            Assert.Equal(TestDataType.Constant, lexicon.GetTestDataType(JObject.Parse("{ 'Output Configuration': { } }")));
+            JObject none = new JObject();
+            Assert.Equal(TestDataType.Constant, lexicon.GetTestDataType(none));
+            Assert.Equal(0, lexicon.GetAmplitudeValue(none));
+            Assert.Equal(0, lexicon.GetConstantValue(none));
         }
 
         [Fact]

@@ -333,9 +333,9 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
             // supported pairs.
             UpdateOutputTypeAttribute();
             UpdateActiveFunctionAttribute();
-            // Keeps PreviousSource's choices in step with Source so the comparison in
-            // ConfigureChannel stays valid.
-            PreviousSource.UpdateSupportedEnumValueInformationPairsAndValue(Source.SupportedEnumValueInformationPairs, Source.CurrentValue);
+            // Keeps PreviousSource's choices in step with Source, and its value, so the comparison
+            // in ConfigureChannel still sees a source change.
+            PreviousSource.UpdateSupportedEnumValueInformationPairsAndValue(Source.SupportedEnumValueInformationPairs, PreviousSource.CurrentValue);
         }
 
         protected override void ConfigureChannel(IDriverOperations driverOperations, SourceSearchNotificationHandler handler, IUpdateInformation updateInformation)

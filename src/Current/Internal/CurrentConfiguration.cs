@@ -56,8 +56,8 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Current.Internal
         {
             var group = ViewModelAttributeFactory.CreateGroupViewModelAttribute(Strings.CurrentConfiguration, false, false, parent, new HelpSource(this, "CurrentConfigurationGroup"));
             var viewModelAttributes = new List<IViewModelAttribute>();
-            viewModelAttributes.Add(Minimum.CreateDoubleViewModelAttribute(instrument, parent, Strings.Minimum, NumericTextBoxInteractionModes.ArrowButtonsFixed));
-            viewModelAttributes.Add(Maximum.CreateDoubleViewModelAttribute(instrument, parent, Strings.Maximum, NumericTextBoxInteractionModes.ArrowButtonsFixed));
+            viewModelAttributes.Add(Minimum.CreateDoubleViewModelAttribute(instrument, group, Strings.Minimum, NumericTextBoxInteractionModes.ArrowButtonsFixed));
+            viewModelAttributes.Add(Maximum.CreateDoubleViewModelAttribute(instrument, group, Strings.Maximum, NumericTextBoxInteractionModes.ArrowButtonsFixed));
             group.Children = viewModelAttributes;
             return group.ToEnumerable();
         }

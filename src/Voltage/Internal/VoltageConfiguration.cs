@@ -50,14 +50,12 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Voltage.Internal
 
         protected override IEnumerable<IViewModelAttribute> CreateOutputViewModelAttributes(IInstrument instrument, IGroupViewModelAttribute parent)
         {
-            // The group is created with the same parent as its children rather than being nested
-            // beneath it.
             var instrumentAttribute = ViewModelAttributeFactory.CreateGroupViewModelAttribute(Strings.VoltageConfiguration, false, false, parent, new HelpSource(this, "VoltageConfigurationGroup"));
 
             var groupAttributes = new List<IViewModelAttribute>
             {
-                Minimum.CreateDoubleViewModelAttribute(instrument, parent, Strings.Minimum, NumericTextBoxInteractionModes.TextInput),
-                Maximum.CreateDoubleViewModelAttribute(instrument, parent, Strings.Maximum, NumericTextBoxInteractionModes.TextInput),
+                Minimum.CreateDoubleViewModelAttribute(instrument, instrumentAttribute, Strings.Minimum, NumericTextBoxInteractionModes.TextInput),
+                Maximum.CreateDoubleViewModelAttribute(instrument, instrumentAttribute, Strings.Maximum, NumericTextBoxInteractionModes.TextInput),
             };
 
             instrumentAttribute.Children = groupAttributes;
