@@ -163,9 +163,9 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
         {
             // Removing channels or any update other than one using the saved run state clears the
             // configuration.
-            bool isSourceChanged = updateInformation.RemovedChannels.Any();
+            bool areChannelsRemoved = updateInformation.RemovedChannels.Any();
             bool isHardwareConfigChange = updateInformation.UpdateBehaviorFlags != UpdateBehavior.UpdateWithSavedRunState;
-            return isSourceChanged || isHardwareConfigChange;
+            return areChannelsRemoved || isHardwareConfigChange;
         }
 
         private void ThrowIfAnyChannelDoesNotSupportOutputType(InstrumentMemento instrumentMemento)

@@ -59,7 +59,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
 
             // Strategies capture this instance, so they read and write this configuration's
             // attributes and never the clone source's.
-            strategies = CreateOutputStategies();
+            strategies = CreateOutputStrategies();
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
             PeriodsPerBuffer = clone.PeriodsPerBuffer.Duplicate();
             TestDataType = clone.TestDataType.Duplicate();
             
-            strategies = CreateOutputStategies();
+            strategies = CreateOutputStrategies();
         }
 
         public IDoubleAttribute Minimum { get; protected set; }
@@ -143,15 +143,15 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
         /// </summary>
         public void ExchangeConfiguration(IConfigurationLexicon lexicon, Newtonsoft.Json.Linq.JContainer container, bool export)
         {
-            var lexiconRef = (ConfigurationLexicon)lexicon;
-            lexicon.ExchangeConfiguration(container, lexiconRef.TestDataType, TestDataType, export);
-            lexicon.ExchangeConfiguration(container, lexiconRef.Minimum, Minimum, export);
-            lexicon.ExchangeConfiguration(container, lexiconRef.Maximum, Maximum, export);
-            lexicon.ExchangeConfiguration(container, lexiconRef.ConstantValue, ConstantValue, export);
-            lexicon.ExchangeConfiguration(container, lexiconRef.Amplitude, Amplitude, export);
-            lexicon.ExchangeConfiguration(container, lexiconRef.DesiredFrequency, DesiredFrequency, export);
-            lexicon.ExchangeConfiguration(container, lexiconRef.ActualFrequency, ActualFrequency, export);
-            lexicon.ExchangeConfiguration(container, lexiconRef.PeriodsPerBuffer, PeriodsPerBuffer, export);
+            var configurationLexicon = (ConfigurationLexicon)lexicon;
+            lexicon.ExchangeConfiguration(container, configurationLexicon.TestDataType, TestDataType, export);
+            lexicon.ExchangeConfiguration(container, configurationLexicon.Minimum, Minimum, export);
+            lexicon.ExchangeConfiguration(container, configurationLexicon.Maximum, Maximum, export);
+            lexicon.ExchangeConfiguration(container, configurationLexicon.ConstantValue, ConstantValue, export);
+            lexicon.ExchangeConfiguration(container, configurationLexicon.Amplitude, Amplitude, export);
+            lexicon.ExchangeConfiguration(container, configurationLexicon.DesiredFrequency, DesiredFrequency, export);
+            lexicon.ExchangeConfiguration(container, configurationLexicon.ActualFrequency, ActualFrequency, export);
+            lexicon.ExchangeConfiguration(container, configurationLexicon.PeriodsPerBuffer, PeriodsPerBuffer, export);
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
             }
         }
 
-        private ReadOnlyDictionary<TestDataType, ITestOutputStrategy> CreateOutputStategies()
+        private ReadOnlyDictionary<TestDataType, ITestOutputStrategy> CreateOutputStrategies()
         {
             return new ReadOnlyDictionary<TestDataType, ITestOutputStrategy>(new Dictionary<TestDataType, ITestOutputStrategy>
                 {

@@ -50,19 +50,19 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Voltage.Internal
 
         protected override IEnumerable<IViewModelAttribute> CreateOutputViewModelAttributes(IInstrument instrument, IGroupViewModelAttribute parent)
         {
-            var instrumentAttribute = ViewModelAttributeFactory.CreateGroupViewModelAttribute(Strings.VoltageConfiguration, false, false, parent, new HelpSource(this, "VoltageConfigurationGroup"));
+            var group = ViewModelAttributeFactory.CreateGroupViewModelAttribute(Strings.VoltageConfiguration, false, false, parent, new HelpSource(this, "VoltageConfigurationGroup"));
 
             var groupAttributes = new List<IViewModelAttribute>
             {
-                Minimum.CreateDoubleViewModelAttribute(instrument, instrumentAttribute, Strings.Minimum, NumericTextBoxInteractionModes.TextInput),
-                Maximum.CreateDoubleViewModelAttribute(instrument, instrumentAttribute, Strings.Maximum, NumericTextBoxInteractionModes.TextInput),
+                Minimum.CreateDoubleViewModelAttribute(instrument, group, Strings.Minimum, NumericTextBoxInteractionModes.TextInput),
+                Maximum.CreateDoubleViewModelAttribute(instrument, group, Strings.Maximum, NumericTextBoxInteractionModes.TextInput),
             };
 
-            instrumentAttribute.Children = groupAttributes;
+            group.Children = groupAttributes;
 
             // Only the one group is returned; minimum and maximum are reached through its
             // children.
-            return instrumentAttribute.ToEnumerable<IViewModelAttribute>();
+            return group.ToEnumerable<IViewModelAttribute>();
         }
     }
 }
