@@ -70,7 +70,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
             PreviousSource = clone.PreviousSource.Duplicate();
             // The dictionary is rebuilt from duplicated values; copying the source dictionary
             // would share OutputConfiguration instances between channels.
-            ConfigurationForOutputType = new Dictionary<OutputType, OutputConfiguration>( clone.ConfigurationForOutputType.ToDictionary(pair => pair.Key, pair => pair.Value.Duplicate()));
+            ConfigurationForOutputType = clone.ConfigurationForOutputType.ToDictionary(pair => pair.Key, pair => pair.Value.Duplicate());
 
             DisplayValue = clone.DisplayValue.Duplicate();
         }
@@ -266,7 +266,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
             List<IAttribute> attributes = new List<IAttribute>();
             // Only the active configuration's attributes are included; a change in an inactive one
             // does not alter the layout.
-            attributes.AddRange(ActiveOutputConfiguration.GetAttributesCausingLayoutChange().ToList());
+            attributes.AddRange(ActiveOutputConfiguration.GetAttributesCausingLayoutChange());
             attributes.Add(OutputType);
             attributes.Add(Source);
             return attributes;
@@ -275,16 +275,16 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
         public override IAttribute GetGroupByAttributeForTable()
         {
             // There are no channel attributes to group by.
-            return null; // there are no channel attributes to group by
+            return null;
         }
 
-        public void UpdateTimingDependentAttributes(NationalInstruments.InstrumentFramework.Timing.TimingConfiguration timingConfiguration)
+        public void UpdateTimingDependentAttributes(TimingConfiguration timingConfiguration)
         {
             // The current source is passed because timing dependent limits can vary by source.
             ActiveOutputConfiguration.UpdateTimingDependentAttributes(timingConfiguration, Source.CurrentValue);
         }
 
-        public void VerifyTimingDependentAttributes(NationalInstruments.InstrumentFramework.Timing.TimingConfiguration timingConfiguration)
+        public void VerifyTimingDependentAttributes(TimingConfiguration timingConfiguration)
         {
             ActiveOutputConfiguration.VerifyTimingDependentAttributes(timingConfiguration);
         }

@@ -132,7 +132,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
             var analogOutputLexicon = (ConfigurationLexicon)lexicon;
             // Channels are exchanged before timing, matching the order channels are configured
             // before timing in the operations.
-            lexicon.ExchangeConfiguration<Channel>(container, lexicon.Channels, Channels.Cast<Channel>().ToList(), export, ChannelQueueManager);
+            lexicon.ExchangeConfiguration<Channel>(container, lexicon.Channels, Channels.ToList(), export, ChannelQueueManager);
             lexicon.ExchangeConfiguration(container, analogOutputLexicon.Timing, Timing, export);
         }
 

@@ -64,7 +64,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
             }
 
             // Timing is queried only when at least one channel is enabled.
-            if (instrumentMemento.Channels.Where(channel => channel.Enabled.CurrentValue).Cast<Channel>().Any())
+            if (instrumentMemento.Channels.Where(channel => channel.Enabled.CurrentValue).Any())
             {
                 instrumentMemento.Timing.Query();
             }

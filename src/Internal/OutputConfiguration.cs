@@ -141,7 +141,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
         /// One method serves both import and export; the export flag picks the direction.
         /// ConstantValue is exchanged too, so a subclass must have set it before this is called.
         /// </summary>
-        public void ExchangeConfiguration(IConfigurationLexicon lexicon, Newtonsoft.Json.Linq.JContainer container, bool export)
+        public void ExchangeConfiguration(IConfigurationLexicon lexicon, JContainer container, bool export)
         {
             var configurationLexicon = (ConfigurationLexicon)lexicon;
             lexicon.ExchangeConfiguration(container, configurationLexicon.TestDataType, TestDataType, export);
@@ -197,7 +197,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
         /// The timing configuration rounds the desired frequency to one the sample timing can
         /// produce. It also reports how many periods fill the buffer.
         /// </summary>
-        public void UpdateTimingDependentAttributes(NationalInstruments.InstrumentFramework.Timing.TimingConfiguration timingConfiguration, string source)
+        public void UpdateTimingDependentAttributes(TimingConfiguration timingConfiguration, string source)
         {
             int periodsPerBuffer;
             double actualFrequency;
@@ -211,7 +211,7 @@ namespace NationalInstruments.InstrumentFramework.AnalogOutput.Internal
         /// must be within 10% of the request. Example: asking for 100 Hz accepts an actual
         /// frequency between 90 and 110 Hz.
         /// </summary>
-        public void VerifyTimingDependentAttributes(NationalInstruments.InstrumentFramework.Timing.TimingConfiguration timingConfiguration)
+        public void VerifyTimingDependentAttributes(TimingConfiguration timingConfiguration)
         {
             if (TestDataType.CurrentValue == AnalogOutput.TestDataType.SineWave)
             {
